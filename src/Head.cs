@@ -114,6 +114,10 @@ namespace com.peldavik.fp.Contract
         public const string FP_FETCH_ENVIRIONENT = "fp.FetchEnvironment";
     }
 
+    public interface IMessageObj
+    {
+    }
+
     public interface IMessageHandler
     {
         void Execute(object message);
