@@ -213,7 +213,7 @@ namespace com.peldavik.fp.Contract
                 var key = typeof(T).FullName;
                 if (_handlers.ContainsKey(key))
                 {
-                    return (IMessageHandler)Activator.CreateInstance(_handlers[typeof(T).FullName]);
+                    return (IMessageHandler)Activator.CreateInstance(_handlers[key]);
                 }
             }
 

@@ -60,7 +60,7 @@ namespace com.peldavik.fp.Contract.Event
             // an empty string if it has none; for example, DeviceType.HX gives "HX-航信税控盘". An
             // undefined value such as (DeviceType)7 has no matching field, so GetField returns
             // null and this throws NullReferenceException.
-            var desc = (DescriptionAttribute[])(val.GetType().GetField(val.ToString())).GetCustomAttributes(typeof(DescriptionAttribute), false);
+            var desc = (DescriptionAttribute[])val.GetType().GetField(val.ToString()).GetCustomAttributes(typeof(DescriptionAttribute), false);
             return desc.Length > 0 ? desc[0].Description : String.Empty;
         }
 
